@@ -148,6 +148,141 @@ namespace FileSys32Def
     /// </summary>
     ///................
     RTDenyFolder = (RT.RTDenyOpen + 1),
+
+    ///................
+    /// <summary>
+    /// 20: Aux (network resource that is no disk: printer ...)
+    /// </summary>
+    ///................
+    RTAux = (RT.RTDenyFolder + 1),
+
+    ///................
+    /// <summary>
+    /// 7: Universal (first network type without a file path)
+    /// </summary>
+    ///................
+    RTUniversal = (RT.RTNetwPlaces),
+  };
+
+  ///.........................................................................
+  /// <summary>
+  /// IN: Image Number in DirIcons (ordered like RT)
+  /// </summary>
+  ///.........................................................................
+  internal enum IN
+  {
+    ///................
+    /// <summary>
+    /// 0: Open folder
+    /// </summary>
+    ///................
+    O = (RT.RTOpen),
+
+    ///................
+    /// <summary>
+    /// 1: Closed folder
+    /// </summary>
+    ///................
+    C = (RT.RTFolder),
+
+    ///................
+    /// <summary>
+    /// 2: First device
+    /// </summary>
+    ///................
+    P = (RT.RTRemovable),
+
+    ///................
+    /// <summary>
+    /// 7: Network root
+    /// </summary>
+    ///................
+    G = (RT.RTNetwPlaces),
+
+    ///................
+    /// <summary>
+    /// 11: Local root
+    /// </summary>
+    ///................
+    L = (RT.RTRoot),
+
+    ///................
+    /// <summary>
+    /// 15: KRC root
+    /// </summary>
+    ///................
+    KRC = (RT.RTKrcRoot),
+
+    ///................
+    /// <summary>
+    /// 7: First network virtual image
+    /// </summary>
+    ///................
+    Q1 = (RT.RTNetwPlaces),
+
+    ///................
+    /// <summary>
+    /// 11: Last network virtual image
+    /// </summary>
+    ///................
+    QK = (RT.RTRoot),
+  };
+
+  ///.........................................................................
+  /// <summary>
+  /// PathEvents: ids passed by SendInfo
+  /// </summary>
+  ///.........................................................................
+  internal enum PathEvents
+  {
+    ///................
+    /// <summary>
+    /// 0: PathHidden
+    /// </summary>
+    ///................
+    PathHidden = (0),
+
+    ///................
+    /// <summary>
+    /// 1: DirChanged
+    /// </summary>
+    ///................
+    DirChanged = (PathEvents.PathHidden + 1),
+
+    ///................
+    /// <summary>
+    /// 2: DirCreated
+    /// </summary>
+    ///................
+    DirCreated = (PathEvents.DirChanged + 1),
+
+    ///................
+    /// <summary>
+    /// 3: DirDeleted
+    /// </summary>
+    ///................
+    DirDeleted = (PathEvents.DirCreated + 1),
+
+    ///................
+    /// <summary>
+    /// 4: DirRenamed
+    /// </summary>
+    ///................
+    DirRenamed = (PathEvents.DirDeleted + 1),
+
+    ///................
+    /// <summary>
+    /// 5: DirOnOtherDeleted
+    /// </summary>
+    ///................
+    DirOnOtherDeleted = (PathEvents.DirRenamed + 1),
+
+    ///................
+    /// <summary>
+    /// 6: DirOnOtherRenamed
+    /// </summary>
+    ///................
+    DirOnOtherRenamed = (PathEvents.DirOnOtherDeleted + 1),
   };
 
 }
