@@ -15,6 +15,7 @@ namespace BelneVel.FileSys.Tests
 		private DirViewCtrl		dirView;
 		private TreeView		tree;
 		private string			temp;
+		private List<DirViewCtrl.NodeInfo> changes = new List<DirViewCtrl.NodeInfo>();
 
 		public DirViewCtrlTests()
 		{
@@ -26,6 +27,7 @@ namespace BelneVel.FileSys.Tests
 			form.Controls.Add( dirView );
 			form.Show();
 			tree				= (TreeView) dirView.Controls[ 0 ];
+			dirView.PathChanged	+= delegate( object sender, DirViewCtrl.PathChangedEventArgs ea ) { changes.Add( ea.Info ); };
 		}
 
 		public void Dispose()
@@ -87,6 +89,14 @@ namespace BelneVel.FileSys.Tests
 			return node;
 		}
 
+		private DirViewCtrl.NodeInfo LastChange
+		{
+			get
+			{
+				return changes[ changes.Count - 1 ];
+			}
+		}
+
 		[Fact]
 		public void LocalTreeListsVisibleFolders()
 		{
@@ -117,6 +127,44 @@ namespace BelneVel.FileSys.Tests
 			dirView.InitLevels( (int) DirViewCtrl.SL.SLKrc, (int) DirViewCtrl.PL.PLDirCheck );
 
 			Assert.StartsWith( "(", tree.Nodes[ 0 ].Text );
+		}
+
+		[Fact]
+		public void NetworkTreeBrowsesSharesAndReportsNoRootAbove()
+		{
+			Environment.SetEnvironmentVariable( "MPR_ROOT", MakeDirs( "Net/DOM/SRV/share1/sub", "Net/DOM/SRV/share2" ) );
+			File.WriteAllText( Path.Combine( temp, "Net/DOM/SRV/printer" ), "" );
+			dirView.InitLevels( (int) DirViewCtrl.SL.SLNetwork, (int) DirViewCtrl.PL.PLNoneCheck );
+
+			TreeNode network = tree.Nodes[ 1 ];
+			Assert.Equal( "network", network.Text );
+			Assert.Equal( "Net", Names( network ) );
+			TreeNode node = Child( network, "Net" );
+			node.Expand();
+			Assert.Equal( "DOM", Names( node ) );
+			node = Child( node, "DOM" );
+			node.Expand();
+			Assert.Equal( "SRV", Names( node ) );
+			TreeNode server = Child( node, "SRV" );
+			server.Expand();
+			Assert.Equal( "share1,share2", Names( server ) );
+			TreeNode share = Child( server, "share1" );
+			share.Expand();
+			Assert.Equal( "sub", Names( share ) );
+
+			tree.SelectedNode = share;
+			Assert.Equal( Path.Combine( temp, "Net/DOM/SRV/share1" ), LastChange.Path );
+			tree.SelectedNode = server;
+			Assert.Equal( "", LastChange.Path );
+		}
+
+		[Fact]
+		public void NetworkTreeShowsErrorWithoutNetwork()
+		{
+			dirView.InitLevels( (int) DirViewCtrl.SL.SLNetwork, (int) DirViewCtrl.PL.PLNoneCheck );
+
+			Assert.Equal( "local drives", tree.Nodes[ 0 ].Text );
+			Assert.StartsWith( "(", tree.Nodes[ 1 ].Text );
 		}
 	}
 }

@@ -526,7 +526,7 @@ namespace BelneVel.FileSys
 					if( ( newRoot == null || path != newRoot ) && path != null )
 					{
 						// find root by traversing
-						while( node != null && !((NodeProp) node.Tag).Path.Equals( path ) )
+						while( node != null && !path.Equals( ((NodeProp) node.Tag).Path ) )
 						{
 							node	= node.Parent;
 						}
