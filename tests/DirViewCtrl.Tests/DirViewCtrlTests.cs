@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
+using FileSys32Def;
 using Xunit;
 
 namespace BelneVel.FileSys.Tests
@@ -16,6 +17,7 @@ namespace BelneVel.FileSys.Tests
 		private TreeView		tree;
 		private string			temp;
 		private List<DirViewCtrl.NodeInfo> changes = new List<DirViewCtrl.NodeInfo>();
+		private List<string>	infos	= new List<string>();
 
 		public DirViewCtrlTests()
 		{
@@ -28,6 +30,7 @@ namespace BelneVel.FileSys.Tests
 			form.Show();
 			tree				= (TreeView) dirView.Controls[ 0 ];
 			dirView.PathChanged	+= delegate( object sender, DirViewCtrl.PathChangedEventArgs ea ) { changes.Add( ea.Info ); };
+			dirView.SendInfo	= delegate( int id, string[] parameter ) { infos.Add( (PathEvents) id + " " + string.Join( " ", parameter ) ); };
 		}
 
 		public void Dispose()
@@ -87,6 +90,21 @@ namespace BelneVel.FileSys.Tests
 			}
 
 			return node;
+		}
+
+		// pumps the control's message loop until the watcher's event has come through SendInfo
+		private void WaitForInfo( PathEvents id, params string[] parameter )
+		{
+			string info		= id + " " + string.Join( " ", parameter );
+			DateTime end	= DateTime.Now.AddSeconds( 10 );
+
+			while( !infos.Contains( info ) && DateTime.Now < end )
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep( 10 );
+			}
+
+			Assert.Contains( info, infos );
 		}
 
 		private DirViewCtrl.NodeInfo LastChange
@@ -165,6 +183,81 @@ namespace BelneVel.FileSys.Tests
 
 			Assert.Equal( "local drives", tree.Nodes[ 0 ].Text );
 			Assert.StartsWith( "(", tree.Nodes[ 1 ].Text );
+		}
+
+		[Fact]
+		public void PlausibleAndCommonFoldersAreMarkedAndReported()
+		{
+			string arch = Path.Combine( MakeDirs( "arch/ARCHIVE1/R1", "arch/COMMON_FILES/STEU", "arch/plain/x" ), "arch" );
+			dirView.InitLevels( (int) DirViewCtrl.SL.SLLocalAll, (int) DirViewCtrl.PL.PLDirCheck );
+
+			TreeNode archNode	= ExpandLocal( arch );
+			TreeNode common		= Child( archNode, "COMMON_FILES" );
+			Assert.Equal( 14, Child( archNode, "ARCHIVE1" ).ImageIndex );
+			Assert.Equal( 17, common.ImageIndex );
+			Assert.Equal( (int) IN.O, Child( archNode, "plain" ).ImageIndex );
+
+			tree.SelectedNode = Child( archNode, "ARCHIVE1" );
+			Assert.True( LastChange.Plausible );
+			tree.SelectedNode = common;
+			Assert.True( LastChange.CommonRoot );
+			Assert.Equal( @"arch\COMMON_FILES", LastChange.RelPath );
+			common.Expand();
+			tree.SelectedNode = Child( common, "STEU" );
+			Assert.Equal( Path.Combine( arch, "COMMON_FILES" ), LastChange.CommonPath );
+			Assert.Equal( @"arch\COMMON_FILES\STEU", LastChange.RelPath );
+		}
+
+		[Fact]
+		public void WatcherSendsFolderChanges()
+		{
+			MakeDirs( "old" );
+			dirView.InitLevels( (int) DirViewCtrl.SL.SLLocalAll, (int) DirViewCtrl.PL.PLNoneCheck );
+			dirView.FileSysWatcherActive = true;
+			TreeNode folder = ExpandLocal( temp );
+			tree.SelectedNode = folder;
+
+			Directory.CreateDirectory( Path.Combine( temp, "new" ) );
+			WaitForInfo( PathEvents.DirCreated, Path.Combine( temp, "new" ) );
+			Directory.Move( Path.Combine( temp, "new" ), Path.Combine( temp, "new2" ) );
+			WaitForInfo( PathEvents.DirOnOtherRenamed, Path.Combine( temp, "new" ), "new2" );
+			tree.SelectedNode = Child( folder, "old" );
+			Directory.Delete( Path.Combine( temp, "old" ) );
+			WaitForInfo( PathEvents.DirDeleted, Path.Combine( temp, "old" ) );
+		}
+
+		[Fact]
+		public void RemovedDeviceIsToldOnce()
+		{
+			dirView.RemovedDevices = 1 << ( 'C' - 'A' );
+
+			Assert.False( dirView.CheckDeviceRemoved( temp ) );
+			Assert.True( dirView.CheckDeviceRemoved( @"C:\KRC" ) );
+			Assert.False( dirView.CheckDeviceRemoved( @"C:\KRC" ) );
+		}
+
+		[Fact]
+		public void PathSelectRebuildsKrcView()
+		{
+			Environment.SetEnvironmentVariable( "KRC_ROOT", MakeDirs( "R1" ) );
+			dirView.InitLevels( (int) DirViewCtrl.SL.SLKrc, (int) DirViewCtrl.PL.PLDirCheck );
+			MakeDirs( "R2" );
+
+			dirView.PathSelect = @"KRC:\";
+			Assert.Equal( "R1,R2", Names( tree.Nodes[ 0 ] ) );
+		}
+
+		[Fact]
+		public void RootNameIsSetAndRemoveAllEmptiesTree()
+		{
+			dirView.InitLevels( (int) DirViewCtrl.SL.SLLocalAll, (int) DirViewCtrl.PL.PLNoneCheck );
+
+			dirView.LocalRootName = "Lokal";
+			dirView.LocalRootName = "";
+			Assert.Equal( "Lokal", tree.Nodes[ 0 ].Text );
+			dirView.RemoveAll();
+			Assert.Empty( tree.Nodes );
+			Assert.Equal( "", LastChange.Path );
 		}
 	}
 }
