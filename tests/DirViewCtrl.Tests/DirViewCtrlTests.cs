@@ -224,6 +224,14 @@ namespace BelneVel.FileSys.Tests
 			tree.SelectedNode = Child( folder, "old" );
 			Directory.Delete( Path.Combine( temp, "old" ) );
 			WaitForInfo( PathEvents.DirDeleted, Path.Combine( temp, "old" ) );
+
+			// events that come in while the local root, which has no path, is selected
+			Directory.Move( Path.Combine( temp, "new2" ), Path.Combine( temp, "new3" ) );
+			Directory.Delete( Path.Combine( temp, "new3" ) );
+			System.Threading.Thread.Sleep( 1000 );
+			tree.SelectedNode = tree.Nodes[ 0 ];
+			WaitForInfo( PathEvents.DirOnOtherRenamed, Path.Combine( temp, "new2" ), "new3" );
+			WaitForInfo( PathEvents.DirOnOtherDeleted, Path.Combine( temp, "new3" ) );
 		}
 
 		[Fact]

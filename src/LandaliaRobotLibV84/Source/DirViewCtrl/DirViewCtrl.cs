@@ -1364,7 +1364,7 @@ namespace BelneVel.FileSys
 
 		private void OnDirDeleted( object sender, FileSystemEventArgs ea )
 		{
-			if( treeViewFact.SelectedNode != null && treeViewFact.SelectedNode.Tag != null )
+			if( treeViewFact.SelectedNode != null && treeViewFact.SelectedNode.Tag != null && ((NodeProp) treeViewFact.SelectedNode.Tag).Path != null )
 			{
 				if( ((NodeProp) treeViewFact.SelectedNode.Tag).Path.ToUpper().IndexOf( ea.FullPath.ToUpper() ) >= 0 )
 				{
@@ -1385,7 +1385,7 @@ namespace BelneVel.FileSys
 
 		private void OnDirRenamed( object sender, RenamedEventArgs ea )
 		{
-			if( treeViewFact.SelectedNode != null && treeViewFact.SelectedNode.Tag != null )
+			if( treeViewFact.SelectedNode != null && treeViewFact.SelectedNode.Tag != null && ((NodeProp) treeViewFact.SelectedNode.Tag).Path != null )
 			{
 				if( ((NodeProp) treeViewFact.SelectedNode.Tag).Path.ToUpper().IndexOf( ea.OldFullPath.ToUpper() ) >= 0 )
 				{
