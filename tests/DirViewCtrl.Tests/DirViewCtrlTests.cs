@@ -193,8 +193,8 @@ namespace BelneVel.FileSys.Tests
 
 			TreeNode archNode	= ExpandLocal( arch );
 			TreeNode common		= Child( archNode, "COMMON_FILES" );
-			Assert.Equal( 14, Child( archNode, "ARCHIVE1" ).ImageIndex );
-			Assert.Equal( 17, common.ImageIndex );
+			Assert.Equal( (int) RT.RTPlausible, Child( archNode, "ARCHIVE1" ).ImageIndex );
+			Assert.Equal( (int) RT.RTCommonFolder, common.ImageIndex );
 			Assert.Equal( (int) IN.O, Child( archNode, "plain" ).ImageIndex );
 
 			tree.SelectedNode = Child( archNode, "ARCHIVE1" );

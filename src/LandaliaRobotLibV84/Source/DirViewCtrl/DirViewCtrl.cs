@@ -541,7 +541,7 @@ namespace BelneVel.FileSys
 							}
 							RemoveSubTree( node );
 							// without this the node will not accept expansion again!
-							node.Nodes.Add( new TreeNode( IGNORE, 12, 12 ) );
+							node.Nodes.Add( new TreeNode( IGNORE, (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 						}
 					}
 				}
@@ -593,7 +593,7 @@ namespace BelneVel.FileSys
 						string fullKRCPath		= VIRT_KRC_ROOT + strTreeKRCDir;
 						
 						KRCNode.Tag				= new NodeProp( fullKRCPath ); 
-						KRCNode.Nodes.Add( new TreeNode( IGNORE, 12, 12 ) );
+						KRCNode.Nodes.Add( new TreeNode( IGNORE, (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 						KrcRootNode.Nodes.Add( KRCNode );
 					}
 					
@@ -626,7 +626,7 @@ namespace BelneVel.FileSys
 							TreeNode DirNode = new TreeNode( strLocalDir, iResource, iResource ); 
 							DirNode.Tag		 = new NodeProp( strLocalDir ); 
 							// enable +/- - sign in tree
-							DirNode.Nodes.Add( new TreeNode( IGNORE, 12, 12 ) );
+							DirNode.Nodes.Add( new TreeNode( IGNORE, (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 							LocalRootNode.Nodes.Add( DirNode );
 
 							// is <driveselect> given?
@@ -687,11 +687,11 @@ namespace BelneVel.FileSys
 			}
 			catch( IOException e )
 			{
-				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 			}
 			catch( System.Security.SecurityException e )
 			{
-				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 			}
 
 			// Global
@@ -719,7 +719,7 @@ namespace BelneVel.FileSys
 						{
 							TreeNode resNode = new TreeNode( res.GetDisplayName(), res.GetResType(), res.GetResType() );
 							resNode.Tag		 = new NodeProp( res ); 
-							resNode.Nodes.Add( new TreeNode( IGNORE, 12, 12 ) );
+							resNode.Nodes.Add( new TreeNode( IGNORE, (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 							NetworkRootNode.Nodes.Add( resNode );
 						}
 					}	
@@ -728,11 +728,11 @@ namespace BelneVel.FileSys
 				}
 				catch( IOException e )
 				{
-					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 				}
 				catch( System.Security.SecurityException e )
 				{
-					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 				}
 				finally
 				{
@@ -785,7 +785,7 @@ namespace BelneVel.FileSys
 						string fullKRCPath		= VIRT_KRC_ROOT + strTreeKRCDir;
 						
 						KRCNode.Tag				= new NodeProp( fullKRCPath ); 
-						KRCNode.Nodes.Add( new TreeNode( IGNORE, 12, 12 ) );
+						KRCNode.Nodes.Add( new TreeNode( IGNORE, (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 						KrcRootNode.Nodes.Add( KRCNode );
 					}
 					
@@ -818,7 +818,7 @@ namespace BelneVel.FileSys
 							TreeNode DirNode = new TreeNode( strLocalDir, iResource, iResource ); 
 							DirNode.Tag		 = new NodeProp( strLocalDir ); 
 							// enable +/- - sign in tree
-							DirNode.Nodes.Add( new TreeNode( IGNORE, 12, 12 ) );
+							DirNode.Nodes.Add( new TreeNode( IGNORE, (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 							LocalRootNode.Nodes.Add( DirNode );
 
 							// is <driveselect> given?
@@ -879,11 +879,11 @@ namespace BelneVel.FileSys
 			}
 			catch( IOException e )
 			{
-				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 			}
 			catch( System.Security.SecurityException e )
 			{
-				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 			}
 
 			// Global
@@ -911,7 +911,7 @@ namespace BelneVel.FileSys
 						{
 							TreeNode resNode = new TreeNode( res.GetDisplayName(), res.GetResType(), res.GetResType() );
 							resNode.Tag		 = new NodeProp( res ); 
-							resNode.Nodes.Add( new TreeNode( IGNORE, 12, 12 ) );
+							resNode.Nodes.Add( new TreeNode( IGNORE, (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 							NetworkRootNode.Nodes.Add( resNode );
 						}
 					}	
@@ -920,11 +920,11 @@ namespace BelneVel.FileSys
 				}
 				catch( IOException e )
 				{
-					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 				}
 				catch( System.Security.SecurityException e )
 				{
-					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 				}
 				finally
 				{
@@ -997,7 +997,7 @@ namespace BelneVel.FileSys
 
 								TreeNode subNode	= new TreeNode( filename, (int) IN.O, (int) IN.C );
 								subNode.Tag			= new NodeProp( subDir );
-								subNode.Nodes.Add( new TreeNode( IGNORE, 12, 12 ) );
+								subNode.Nodes.Add( new TreeNode( IGNORE, (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 								folder.Nodes.Add( subNode );
 							}
 						}
@@ -1009,14 +1009,14 @@ namespace BelneVel.FileSys
 								parentProp.CommonPath	= prop.Path;
 								parentProp.RelPath		= parent.Text;
 								prop.CommonRoot			= true;
-								folder.ImageIndex			= 17;
-								folder.SelectedImageIndex	= 16; // expand because of *
+								folder.ImageIndex			= (int) RT.RTCommonFolder;
+								folder.SelectedImageIndex	= (int) RT.RTCommonOpen; // expand because of *
 							}
 							else
 							{
 								prop.Plausible		= true;
-								folder.ImageIndex		= 14;
-								folder.SelectedImageIndex	= 13; // expand because of *
+								folder.ImageIndex		= (int) RT.RTPlausible;
+								folder.SelectedImageIndex	= (int) RT.RTReadyToCopy; // expand because of *
 							}
 						}
 					}
@@ -1024,27 +1024,27 @@ namespace BelneVel.FileSys
 					{
 						prop.ExpLevel		= (short) EL.ELNotExpaned;
 						RemoveSubTree( folder );
-						folder.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+						folder.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 					}
 					catch( System.Security.SecurityException e )
 					{
 						RemoveSubTree( folder );
-						folder.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+						folder.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 					}
 					catch( UnauthorizedAccessException e )
 					{
 						RemoveSubTree( folder );
-						folder.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+						folder.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 					}
 				}
 				else
 				{
-					folder.Nodes.Add( new TreeNode( IGNORE, 12, 12 ) ); // [Common]
+					folder.Nodes.Add( new TreeNode( IGNORE, (int) RT.RTIgnore, (int) RT.RTIgnore ) ); // [Common]
 				}
 			}
 			else
 			{
-				folder.Nodes.Add( new TreeNode( IGNORE, 12, 12 ) ); // [PLNoneCheck]
+				folder.Nodes.Add( new TreeNode( IGNORE, (int) RT.RTIgnore, (int) RT.RTIgnore ) ); // [PLNoneCheck]
 			}
 
 			// set new path - reference automatically set
@@ -1100,7 +1100,7 @@ namespace BelneVel.FileSys
 								{
 									TreeNode resNode = new TreeNode( res.GetDisplayName(), res.GetResType(), res.GetResType() );
 									resNode.Tag		 = new NodeProp( res ); 
-									resNode.Nodes.Add( new TreeNode( IGNORE, 12, 12 ) );
+									resNode.Nodes.Add( new TreeNode( IGNORE, (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 									Node.Nodes.Add( resNode );
 								}
 							}
@@ -1108,12 +1108,12 @@ namespace BelneVel.FileSys
 						catch( IOException e )
 						{
 							RemoveSubTree( Node );
-							Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+							Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 						}
 						catch( System.Security.SecurityException e )
 						{
 							RemoveSubTree( Node );
-							Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+							Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 						}
 						finally
 						{
@@ -1142,7 +1142,7 @@ namespace BelneVel.FileSys
 								string fullPath			= prop.Path + @"\" + fileName;
 								// create node
 								subNode.Tag				= new NodeProp( fullPath );
-								subNode.Nodes.Add( new TreeNode( IGNORE, 12, 12 ) );
+								subNode.Nodes.Add( new TreeNode( IGNORE, (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 								Node.Nodes.Add( subNode );
 							}
 						}
@@ -1186,17 +1186,17 @@ namespace BelneVel.FileSys
 						prop.ExpLevel				= (short) EL.ELNotExpaned;
 						
 						RemoveSubTree( Node );
-						Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+						Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 					}
 					catch( System.Security.SecurityException e )
 					{
 						RemoveSubTree( Node );
-						Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+						Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 					}
 					catch( UnauthorizedAccessException e )
 					{
 						RemoveSubTree( Node );
-						Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+						Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 					}
 				}
 			}
@@ -1234,12 +1234,12 @@ namespace BelneVel.FileSys
 					prop.ExpLevel				= (short) EL.ELNotExpaned;
 							
 					RemoveSubTree( Node );
-					Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+					Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 				}
 				catch( System.Security.SecurityException e )
 				{
 					RemoveSubTree( Node );
-					Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", 12, 12 ) );
+					Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 				}
 			}
 		}
