@@ -471,7 +471,7 @@ namespace BelneVel.FileSys
 			}
 
 			// +++ map a:\-z:\ to 0-25
-			int iDrive	= 1 << (int) ( path.ToUpper()[ 0 ] - 'A' );
+			int iDrive	= 1 << ( path.ToUpper()[ 0 ] - 'A' );
 			bool bRet	= ( propRemovedDevices & iDrive ) > 0;
 
 			if( bRet )
@@ -651,7 +651,7 @@ namespace BelneVel.FileSys
 	
 						int i = 1;
 						bool match = true;
-						while( i < DEFAULT_SEL_COUNT && match != false )
+						while( i < DEFAULT_SEL_COUNT && match )
 						{
 							match = false;
 						
@@ -687,11 +687,11 @@ namespace BelneVel.FileSys
 			}
 			catch( IOException e )
 			{
-				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 			}
 			catch( System.Security.SecurityException e )
 			{
-				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 			}
 
 			// Global
@@ -728,11 +728,11 @@ namespace BelneVel.FileSys
 				}
 				catch( IOException e )
 				{
-					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 				}
 				catch( System.Security.SecurityException e )
 				{
-					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 				}
 				finally
 				{
@@ -843,7 +843,7 @@ namespace BelneVel.FileSys
 	
 						int i = 1;
 						bool match = true;
-						while( i < UserPath.Length && match != false )
+						while( i < UserPath.Length && match )
 						{
 							match = false;
 						
@@ -879,11 +879,11 @@ namespace BelneVel.FileSys
 			}
 			catch( IOException e )
 			{
-				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 			}
 			catch( System.Security.SecurityException e )
 			{
-				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+				treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 			}
 
 			// Global
@@ -920,11 +920,11 @@ namespace BelneVel.FileSys
 				}
 				catch( IOException e )
 				{
-					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 				}
 				catch( System.Security.SecurityException e )
 				{
-					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+					treeViewFact.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 				}
 				finally
 				{
@@ -1024,17 +1024,17 @@ namespace BelneVel.FileSys
 					{
 						prop.ExpLevel		= (short) EL.ELNotExpaned;
 						RemoveSubTree( folder );
-						folder.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+						folder.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 					}
 					catch( System.Security.SecurityException e )
 					{
 						RemoveSubTree( folder );
-						folder.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+						folder.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 					}
 					catch( UnauthorizedAccessException e )
 					{
 						RemoveSubTree( folder );
-						folder.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+						folder.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 					}
 				}
 				else
@@ -1108,12 +1108,12 @@ namespace BelneVel.FileSys
 						catch( IOException e )
 						{
 							RemoveSubTree( Node );
-							Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+							Node.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 						}
 						catch( System.Security.SecurityException e )
 						{
 							RemoveSubTree( Node );
-							Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+							Node.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 						}
 						finally
 						{
@@ -1135,8 +1135,7 @@ namespace BelneVel.FileSys
 							foreach( string subDir in subDirs )
 							{
 								// cut backslash
-								string fileName			= subDir;
-								fileName				= fileName.Remove( fileName.Length - 1, 1);
+								string fileName			= subDir.Remove( subDir.Length - 1, 1);
 								// construct path
 								TreeNode subNode	= new TreeNode( fileName, (int) IN.O, (int) IN.C );
 								string fullPath			= prop.Path + @"\" + fileName;
@@ -1186,17 +1185,17 @@ namespace BelneVel.FileSys
 						prop.ExpLevel				= (short) EL.ELNotExpaned;
 						
 						RemoveSubTree( Node );
-						Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+						Node.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 					}
 					catch( System.Security.SecurityException e )
 					{
 						RemoveSubTree( Node );
-						Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+						Node.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 					}
 					catch( UnauthorizedAccessException e )
 					{
 						RemoveSubTree( Node );
-						Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+						Node.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 					}
 				}
 			}
@@ -1234,12 +1233,12 @@ namespace BelneVel.FileSys
 					prop.ExpLevel				= (short) EL.ELNotExpaned;
 							
 					RemoveSubTree( Node );
-					Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+					Node.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 				}
 				catch( System.Security.SecurityException e )
 				{
 					RemoveSubTree( Node );
-					Node.Nodes.Add( new TreeNode( "(" + e.Message.ToString() + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
+					Node.Nodes.Add( new TreeNode( "(" + e.Message + ")", (int) RT.RTIgnore, (int) RT.RTIgnore ) );
 				}
 			}
 		}
